@@ -191,7 +191,7 @@ namespace RSDAPI
             
             //构造图像显示区域：让图像的中心与窗口的中心点一致
             System.Drawing.Rectangle rect = new System.Drawing.Rectangle(Offset.X, Offset.Y, w, h);
-            System.Drawing.Point center = new System.Drawing.Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+            System.Drawing.PointF center = new System.Drawing.PointF(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
             
             g.TranslateTransform(center.X, center.Y);
             g.RotateTransform(360 - angle);

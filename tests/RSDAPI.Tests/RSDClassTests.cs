@@ -11,16 +11,16 @@ namespace RSDAPI.Tests
     {
         string imagePath = Path.Combine(Path.GetTempPath(), "rsdTest.png");
 
-        //40 x 30: left half noisy, right half flat
+        //41 x 31: left half noisy, right half flat
         public RSDClassTests()
         {
             var random = new Random(1);
-            using (var image = new Bitmap(40, 30))
+            using (var image = new Bitmap(41, 31))
             {
-                for (int i = 0; i < 40 * 30; i++)
+                for (int i = 0; i < 41 * 31; i++)
                 {
-                    int grey = i % 40 < 20 ? random.Next(256) : 128;
-                    image.SetPixel(i % 40, i / 40, Color.FromArgb(grey, grey, grey));
+                    int grey = i % 41 < 20 ? random.Next(256) : 128;
+                    image.SetPixel(i % 41, i / 41, Color.FromArgb(grey, grey, grey));
                 }
                 image.Save(imagePath);
             }
@@ -46,10 +46,13 @@ namespace RSDAPI.Tests
             Assert.Equal(2, maps.Count);
             foreach (Bitmap map in maps)
             {
-                Assert.Equal(new Size(40, 30), map.Size);
+                Assert.Equal(new Size(41, 31), map.Size);
                 Assert.InRange(Mean(map, 24, 35), 200, 255);
                 Assert.InRange(Mean(map, 4, 15), 0, Mean(map, 24, 35) - 100);
             }
+            //the p-map lines up with the image: dark within edgeWidth of the border
+            var points = new[] { new Point(30, 1), new Point(30, 2), new Point(30, 28), new Point(30, 29), new Point(38, 15), new Point(39, 15) };
+            Assert.Equal(new[] { false, true, true, false, true, false }, points.Select(p => maps[0].GetPixel(p.X, p.Y).R > 128));
         }
 
         [Fact]
