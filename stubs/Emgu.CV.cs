@@ -48,7 +48,7 @@ namespace Emgu.CV
         /// <summary>
         /// dst = src * alpha + beta, rounded and saturated to 0-255
         /// </summary>
-        public void ConvertTo(Mat dst, DepthType type, double alpha = 1, double beta = 0)
+        public void ConvertTo(Mat dst, DepthType type, double alpha, double beta)
         {
             byte[] src = (byte[])data.Clone();
             dst.Create(Rows, Cols, channels);
@@ -114,7 +114,7 @@ namespace Emgu.CV
                 double t = values[i] / 255.0;
                 for (int c = 0; c < 3; c++)
                 {
-                    // B peaks at t = 1/4, G at 2/4, R at 3/4
+                    //B peaks at t = 1/4, G at 2/4, R at 3/4
                     double level = 1.5 - Math.Abs(4 * t - c - 1);
                     dst.data[i * 3 + c] = (byte)Math.Round(255 * Math.Max(0, Math.Min(1, level)));
                 }

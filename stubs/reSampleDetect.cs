@@ -47,7 +47,7 @@ namespace reSampleDetect
                     pMap[r, c] = Math.Exp(-e * e);
                 }
             }
-            // a square is dilated as a row, then a column
+            //a square is dilated as a row, then a column
             int size = (int)dilateSize;
             double[,] dilated = pMap;
             for (int pass = 0; pass < 2; pass++)
