@@ -93,12 +93,23 @@ namespace Emgu.CV
     {
         public static void MinMaxIdx(Mat src, out double minVal, out double maxVal, int[] minIdx, int[] maxIdx)
         {
-            minVal = 255;
-            maxVal = 0;
-            foreach (byte value in src.data)
+            minVal = 256;
+            maxVal = -1;
+            for (int i = 0; i < src.data.Length; i++)
             {
-                minVal = Math.Min(minVal, value);
-                maxVal = Math.Max(maxVal, value);
+                //row and column of the first minimum and maximum
+                if (src.data[i] < minVal)
+                {
+                    minVal = src.data[i];
+                    minIdx[0] = i / src.Cols;
+                    minIdx[1] = i % src.Cols;
+                }
+                if (src.data[i] > maxVal)
+                {
+                    maxVal = src.data[i];
+                    maxIdx[0] = i / src.Cols;
+                    maxIdx[1] = i % src.Cols;
+                }
             }
         }
 

@@ -151,7 +151,7 @@ namespace RSDAPI
             double max = sortedtemp[doubleArray.Length - 1];
             for (int i = 0; i < doubleArray.Length; i++)
             {
-                doubleArray[i] = (doubleArray[i] - min) * 255 / (max - min);
+                doubleArray[i] = max == min ? 0 : (doubleArray[i] - min) * 255 / (max - min);
                 if (doubleArray[i] == 0)
                 {
                     doubleArray[i] = 1;//效果反而不好
@@ -214,8 +214,8 @@ namespace RSDAPI
         {
             double minVal = new double();
             double maxVal = new double();
-            int[] minIdx = new int[] { };
-            int[] maxIdx = new int[] { };
+            int[] minIdx = new int[2];
+            int[] maxIdx = new int[2];
             CvInvoke.MinMaxIdx(src, out minVal, out maxVal, minIdx, maxIdx);
             Mat normalized_img_src = new Mat(src.Cols, src.Rows, DepthType.Cv8U, 1);
             // scale = 255 / (max - min);

@@ -53,6 +53,10 @@ namespace RSDAPI.Tests
             //the p-map lines up with the image: dark within edgeWidth of the border
             var points = new[] { new Point(30, 1), new Point(30, 2), new Point(30, 28), new Point(30, 29), new Point(38, 15), new Point(39, 15) };
             Assert.Equal(new[] { false, true, true, false, true, false }, points.Select(p => maps[0].GetPixel(p.X, p.Y).R > 128));
+            //an image of one colour: its dilated p-map is flat
+            string flatPath = Path.Combine(Path.GetTempPath(), "rsdFlat.png");
+            new Bitmap(41, 31).Save(flatPath);
+            Assert.Equal(2, new RSDClass().Process(flatPath).Count);
         }
 
         [Fact]
