@@ -7,7 +7,6 @@ using TypeLibrary;
 using Emgu.CV;
 using MathWorks.MATLAB.NET.Arrays;
 using Emgu.CV.Structure;
-using SysPn = System.Drawing.Rectangle;
 using Emgu.CV.CvEnum;
 using System.Diagnostics;
 
@@ -81,12 +80,12 @@ namespace RSDAPI
                 {
                     if (result[i].IsNumericArray)
                     {
-                        if(((MWArray)result[i]).NumberofDimensions==2)//chartType
+                        if(result[i].NumberofDimensions==2)//chartType
                         {
-                            int cols = ((MWNumericArray)((MWArray)result[i])).Dimensions[0];
-                            int rows = ((MWNumericArray)((MWArray)result[i])).Dimensions[1];
+                            int cols = ((MWNumericArray)result[i]).Dimensions[0];
+                            int rows = ((MWNumericArray)result[i]).Dimensions[1];
                             int size = cols * rows;
-                            var temp = (MWNumericArray)((MWArray)result[i]);
+                            var temp = (MWNumericArray)result[i];
                             var tempType = temp.NumericType;
                             Array retData = temp.ToVector(MWArrayComponent.Real);
                             switch (tempType)
