@@ -103,9 +103,9 @@ namespace RSDAPI
                                     {
                                         for (int n = 0; n < cols / 2; n++)
                                         {
-                                            byte temppppp = tempByte[m * cols + n];
+                                            byte swap = tempByte[m * cols + n];
                                             tempByte[m * cols + n] = tempByte[(m + 1) * cols - n - 1];
-                                            tempByte[(m + 1) * cols - n - 1] = temppppp;
+                                            tempByte[(m + 1) * cols - n - 1] = swap;
                                         }
                                     }
                                     var tempThreeByteMatrix= new Mat(rows, cols, DepthType.Cv8U, 1);
