@@ -108,10 +108,10 @@ namespace RSDAPI
                                             tempByte[(m + 1) * cols - n - 1] = swap;
                                         }
                                     }
-                                    var tempThreeByteMatrix= new Mat(rows, cols, DepthType.Cv8U, 1);
-                                    tempThreeByteMatrix.SetTo(tempByte);
-                                    var tempColorMap = myImagesc(tempThreeByteMatrix);
-                                    var result_img = tempThreeByteMatrix.ToImage<Bgr, byte>().ToBitmap();
+                                    var mapMatrix= new Mat(rows, cols, DepthType.Cv8U, 1);
+                                    mapMatrix.SetTo(tempByte);
+                                    var tempColorMap = myImagesc(mapMatrix);
+                                    var result_img = mapMatrix.ToImage<Bgr, byte>().ToBitmap();
                                     output.Add(Rotate(result_img,90));
                                     break;
                                 case MWNumericType.Single:
