@@ -47,12 +47,12 @@ namespace RSDAPI
         {
             try
             {
-                var strPngPath = "";
+                var tempImagePath = "";
                 if (File.Exists(image_in))
                 {
                     var fi = new FileInfo(image_in);
-                    strPngPath = Path.Combine(Path.GetTempPath(), "temp" + fi.Extension);
-                    File.Copy(image_in, strPngPath, true);
+                    tempImagePath = Path.Combine(Path.GetTempPath(), "temp" + fi.Extension);
+                    File.Copy(image_in, tempImagePath, true);
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace RSDAPI
                 }
 
                 reSampleDetect.RSDClass rsdClass = new reSampleDetect.RSDClass();
-                MWArray[] result = rsdClass.reSampleDetect(2, strPngPath, (double)edgeWidth, (double)dilateSize);
+                MWArray[] result = rsdClass.reSampleDetect(2, tempImagePath, (double)edgeWidth, (double)dilateSize);
 
              
                 for (int i = 0; i < result.Length; i++)
